@@ -1,0 +1,47 @@
+using Features.Level;
+using Features.Modules;
+using UnityEngine;
+
+namespace Cards
+{
+  public class HandCardsSpawner : ModuleProvider<LevelModule>
+  {
+    [SerializeField] protected CardDropView[] slots;
+
+    /// <summary>
+    /// Slots get the module before any card is dealt, since dealing happens in OnInited.
+    /// </summary>
+    protected override void OnModuleInited()
+    {
+      base.OnModuleInited();
+
+      foreach (CardDropView slot in slots)
+        slot.Init(module);
+
+      OnInited();
+    }
+
+    protected virtual void OnInited() => SpawnCards();
+
+    /// <summary>
+    /// Async void: callers cannot await the deal, and cards are set up one slot after another.
+    /// </summary>
+    protected virtual async void SpawnCards()
+    {
+      foreach (CardDropView slot in slots)
+        await slot.SetupNextCard();
+    }
+
+    /// <summary>
+    /// All exit animations finish before a new hand is dealt; the returned task completes before
+    /// the new cards have finished dealing.
+    /// </summary>
+    public virtual async Awaitable ResetHand()
+    {
+      foreach (CardDropView slot in slots)
+        await slot.EndAnimation();
+
+      SpawnCards();
+    }
+  }
+}

@@ -1,0 +1,13 @@
+using Features.Modules;
+
+namespace Features.Audio {
+    public class PlayBgmBtn : ProvidedButton<AudioModule>{
+        
+        protected override void OnClick()
+        {
+            module.Model.PlayMusic();
+        }
+
+        
+    }
+}

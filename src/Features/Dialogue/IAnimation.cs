@@ -1,0 +1,12 @@
+using DG.Tweening;
+
+namespace Features.Dialogue
+{
+    /// <summary>
+    /// Animation that can be played.
+    /// </summary>
+    internal interface IAnimation
+    {
+        void Play();
+    }
+}

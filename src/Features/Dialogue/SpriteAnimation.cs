@@ -1,0 +1,12 @@
+namespace Features.Dialogue
+{
+    /// <summary>
+    /// Sprite animation kinds.
+    /// </summary>
+    public enum SpriteAnimation
+    {
+        FadeIn,
+        FadeOut,
+        Spin
+    }
+}

@@ -1,0 +1,11 @@
+namespace Features.Localization
+{
+    /// <summary>
+    /// Supported languages.
+    /// </summary>
+    public enum Language
+    {
+        Russian,
+        English
+    }
+}

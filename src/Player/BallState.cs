@@ -1,0 +1,14 @@
+namespace Player
+{
+    /// <summary>
+    /// Ball states.
+    /// </summary>
+    public enum BallState
+    {
+        Normal,
+        Good,
+        Error,
+        Talk,
+        Win
+    }
+}
