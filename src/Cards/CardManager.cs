@@ -1,9 +1,8 @@
 using UnityEngine;
-using UnityEngine.Pool;
 using DG.Tweening;
 using Features.Animation;
 using Features.Audio;
-using Features.Data;
+using Data;
 using Features.Level;
 using Features.Modules;
 using UnityEngine.EventSystems;

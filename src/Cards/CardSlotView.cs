@@ -1,4 +1,4 @@
-using Features.Data;
+using Data;
 using Features.Level;
 using UnityEngine;
 using UnityEngine.EventSystems;

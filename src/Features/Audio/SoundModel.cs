@@ -64,7 +64,7 @@ namespace Features.Audio {
 
             // Build index 0 plays menu music and any other index training music; the sceneLoaded
             // handler does the same on later loads.
-            PlayMusic((SceneManager.GetActiveScene().buildIndex == 0) ? Sounds.MenuBgm: Sounds.TrainingBgm);
+            PlayMusic((SceneManager.GetActiveScene().buildIndex == 0) ? Sounds.Menu: Sounds.Game);
         }
 
         public float ConvertToDecibels(float linearValue){
@@ -75,7 +75,7 @@ namespace Features.Audio {
         private void OnLoad(Scene scene, LoadSceneMode mode){
 
             StopFadedSound();
-            PlayMusic((scene.buildIndex == 0) ? Sounds.MenuBgm: Sounds.TrainingBgm);
+            PlayMusic((scene.buildIndex == 0) ? Sounds.Menu: Sounds.Game);
         }
 
         public void StopMusic(){

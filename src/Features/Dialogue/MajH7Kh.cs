@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ZenviRen.Features.UI;
+using Cards;
 using Features.Spawner;
 
 namespace Features.Dialogue

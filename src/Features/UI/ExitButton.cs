@@ -1,4 +1,4 @@
-using ZenviRen.Features.UI;
+using Cards;
 using UnityEngine;
 using UnityEngine.UI;
 

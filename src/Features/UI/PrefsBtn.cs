@@ -1,4 +1,4 @@
-using Features.Cards;
+using Cards;
 using UnityEngine;
 using UnityEngine.UI;
 

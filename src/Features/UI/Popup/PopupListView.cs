@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 namespace Features.UI.Popup
 {
