@@ -88,12 +88,12 @@ namespace Features.Audio {
             coroutine.Coroutine = StartCoroutine(FadeIn(coroutine, crossTime));
         }
         public void PlayMusic(AudioClip clip){
+            targetBgm = clip;
             if(bgmStop) return;
             // Stopping the running fade lets the next one start from the current volume, whatever
             // it is.
             if(coroutine.Coroutine != null) StopCoroutine(coroutine.Coroutine);
 
-            targetBgm = clip;
             coroutine.Coroutine = StartCoroutine(CrossVolume(clip, coroutine, crossTime));
         }
         
