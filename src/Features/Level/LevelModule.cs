@@ -44,6 +44,7 @@ namespace Features.Level
             LevelId = PlayerPrefs.GetInt("level");
             Player = new PlayerModel(GetCurrentLevel().PlayerHp);
             allCards = new List<CardData>(GetCurrentLevel().Deck);
+            cardQueue.Clear();
         }
 
         protected override async Awaitable Load()
