@@ -65,6 +65,8 @@ namespace Features.Localization
             }
 
             windowController = world.Get<Features.UI.UiModule>().WindowController;
+            uiText = await assetLoader.GetAsset(uiAssetPath);
+            csvLoader.Load(uiText.text, key);
 
             await base.Load();
         }

@@ -17,6 +17,14 @@ namespace Features.Localization
       if (key == string.Empty) key = text.text;
     }
 
+    private async void OnEnable()
+    {
+      // Polls every 0.1 s until LocModule is registered, as ModuleProvider does.
+      while (!Modules.Core.Has<LocModule>())
+        await Awaitable.WaitForSecondsAsync(0.1f);
+      SetText(Modules.Core.Get<LocModule>().GetLocalizedValue(key));
+    }
+
     public virtual void SetText(string value) => text.text = value;
   }
 }
