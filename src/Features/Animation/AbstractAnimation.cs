@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Features.Animation
 {
     
-    public abstract class AbstractAnimation : MonoBehaviour
+    public abstract class AbstractAnimation : MonoBehaviour, Features.Dialogue.IAnimation
     {
         
         [SerializeField]

@@ -190,14 +190,14 @@ namespace Features.Dialogue
             bgImage.SetSprite(await module.GetSprite(path), id);
         }
 
-        public void SetBgSprite(string path, int id) 
+        public async void SetBgSprite(string path, int id) 
         {
-            
+            await SetBackground(path, id);
         }
 
-        public void SetSprite(string path, int id)
+        public async void SetSprite(string path, int id)
         {
-            
+            sprImage.SetSprite(await module.GetSprite(path), id);
         }
 
         /// <summary>
