@@ -124,6 +124,8 @@ namespace Host
             ScrollRect r => $"scroll {F(r.verticalNormalizedPosition)}",
             CardDropView card when card.Data != null => $"card {card.Data.Symbol}/{card.Data.AltSymbol}/{card.Data.ResultSymbol} {card.State}",
             SymbolView symbol => $"symbol {symbol.Id}",
+            Features.Animation.BaseAnimator b => $"scale {F(b.transform.localScale.x)} playing " +
+                                                 string.Join(",", b.GetAllAnimations().Where(a => a.IsPlaying).Select(a => a.Name).DefaultIfEmpty("none")),
             _ => null
         };
     }

@@ -24,7 +24,7 @@ namespace Features.Animation
         public override void Init()
         {
             // base.Init runs ResetState before rectTransform is set, so that first reset returns
-            // early.
+            // early; the state saved at the end is what later resets return to.
             base.Init();
 
             // Проверяем, есть ли RectTransform
@@ -36,6 +36,7 @@ namespace Features.Animation
                 Debug.LogError($"ShakeImageAnimation requires RectTransform component on {gameObject.name}");
                 return;
             }
+            SaveOriginalState();
         }
 
         protected override void CreateAnimationSequence()
@@ -94,8 +95,7 @@ namespace Features.Animation
         }
 
         /// <summary>
-        /// Until SaveOriginalState is called the stored values are their defaults, so a reset moves
-        /// the object to the origin with a zero scale.
+        /// Returns to the state saved at Init or by the last SaveOriginalState.
         /// </summary>
         protected override void ResetState()
         {
