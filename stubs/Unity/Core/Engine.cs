@@ -71,6 +71,7 @@ namespace UnityEngine
 
         public static void Step()
         {
+            SynchronizationContext.SetSynchronizationContext(context);
             Time.Advance(FrameTime);
             RunStarts();
             foreach (var b in behaviours.ToArray())
