@@ -24,16 +24,24 @@ namespace Cards
     }
 
     /// <summary>
-    /// The tutorial ends on the third popup instead of the normal win flow.
+    /// The tutorial ends on the third popup instead of the normal win flow; once it is closed, the
+    /// last HighlightNext opens the game overlay.
     /// </summary>
-    protected override async void OnWin() => thirdPopup.Open();
+    protected override async void OnWin()
+    {
+      thirdPopup.Open();
+      while (module.Player.IsTutor)
+        await Awaitable.WaitForSecondsAsync(0.1f);
+      cardsSpawn.HighlightNext();
+    }
 
-    protected override void OnNextMessage() { }
+    protected override void OnNextMessage() => cardsSpawn.HighlightNext();
 
     protected override async Awaitable OnNextSymbol()
     {
       await base.OnNextSymbol();
       secondPopup.Open();
+      cardsSpawn.HighlightNext();
     }
 
     /// <summary>
