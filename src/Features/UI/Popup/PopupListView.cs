@@ -70,8 +70,8 @@ namespace Features.UI.Popup
         }
 
         /// <summary>
-        /// Moves by i pages, clamped to the list; staying on the same index does nothing. Only the
-        /// old page is closed here, and the new one is shown on the next Open.
+        /// Moves by i pages, clamped to the list; staying on the same index does nothing. The old
+        /// page closes while the new one opens.
         /// </summary>
         public void SetIndex(int i)
         {
@@ -81,6 +81,7 @@ namespace Features.UI.Popup
             {
                 index = new_index;
                 last?.Close();
+                ShowNext();
             }
         }
 
