@@ -122,7 +122,8 @@ namespace Host
             LineRenderer l => $"ring {l.positionCount} points width {F(l.startWidth)} colour {l.startColor}",
             Camera => $"rotation {c.transform.localRotation.eulerAngles}",
             ScrollRect r => $"scroll {F(r.verticalNormalizedPosition)}",
-            CardDropView card when card.Data != null => $"card {card.Data.Symbol}/{card.Data.AltSymbol}/{card.Data.ResultSymbol} {card.State}",
+            CardDropView card when card.Data != null => $"card {card.Data.Symbol}/{card.Data.AltSymbol}/{card.Data.ResultSymbol} {card.State}" +
+                                                        (card is TutorCardView { CanInteract: true } ? " unlocked" : ""),
             SymbolView symbol => $"symbol {symbol.Id}",
             _ => null
         };
