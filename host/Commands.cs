@@ -122,7 +122,8 @@ namespace Host
             LineRenderer l => $"ring {l.positionCount} points width {F(l.startWidth)} colour {l.startColor}",
             Camera => $"rotation {c.transform.localRotation.eulerAngles}",
             ScrollRect r => $"scroll {F(r.verticalNormalizedPosition)}",
-            CardDropView card when card.Data != null => $"card {card.Data.Symbol}/{card.Data.AltSymbol}/{card.Data.ResultSymbol} {card.State}",
+            CardDropView card when card.Data != null => $"card {card.Data.Symbol}/{card.Data.AltSymbol}/{card.Data.ResultSymbol} {card.State}" +
+                                                        (card is TutorCardView { CanInteract: true } ? " unlocked" : ""),
             SymbolView symbol => $"symbol {symbol.Id}",
             Features.Animation.BaseAnimator b => $"scale {F(b.transform.localScale.x)} playing " +
                                                  string.Join(",", b.GetAllAnimations().Where(a => a.IsPlaying).Select(a => a.Name).DefaultIfEmpty("none")),
