@@ -1,3 +1,4 @@
+// Stand-in for the engine's player: the host that builds the scenes and prefabs in code, runs the frames and delivers typed input.
 using System;
 using UnityEngine;
 
