@@ -10,8 +10,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
@@ -59,10 +57,6 @@ namespace UnityEngine
             if (routine != null) routine.done = true;
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (var c in Engine.coroutines)
-                if (c.owner == this) c.done = true;
-        }
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 }

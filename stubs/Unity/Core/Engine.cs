@@ -167,11 +167,16 @@ namespace UnityEngine
 
         internal static void Disable(Behaviour b)
         {
-            foreach (var c in coroutines)
-                if (c.owner == b && !b.gameObject.activeInHierarchy) c.done = true;
+            if (!b.gameObject.activeInHierarchy) StopCoroutines(b);
             if (!b.enabledCalled) return;
             b.enabledCalled = false;
             Send(b, "OnDisable");
+        }
+
+        internal static void StopCoroutines(Behaviour b)
+        {
+            foreach (var c in coroutines)
+                if (c.owner == b) c.done = true;
         }
 
         internal static void DestroyNow(Object o)
@@ -192,8 +197,7 @@ namespace UnityEngine
                     return;
                 case Behaviour b:
                     Disable(b);
-                    foreach (var c in coroutines)
-                        if (c.owner == b) c.done = true;
+                    StopCoroutines(b);
                     if (b.awoken) Send(b, "OnDestroy");
                     behaviours.Remove(b);
                     break;

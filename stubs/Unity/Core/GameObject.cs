@@ -12,7 +12,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public bool activeSelf { get; internal set; } = true;
         public bool activeInHierarchy => activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.SceneOf(transform.root.gameObject.sceneHandle);
 
         public GameObject(string name)
         {

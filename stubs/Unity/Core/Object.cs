@@ -16,7 +16,6 @@ namespace UnityEngine
         internal bool isAsset = Engine.assetScope > 0;
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public bool IsAsset => isAsset;
         public int GetInstanceID() => id;
 
         private static bool IsNull(Object o) => o is null || o.destroyed;

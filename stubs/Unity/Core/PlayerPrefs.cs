@@ -40,8 +40,5 @@ namespace UnityEngine
 
         public static float GetFloat(string key, float defaultValue = 0f) =>
             values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
-
-        public static string GetString(string key, string defaultValue = "") =>
-            values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
     }
 }

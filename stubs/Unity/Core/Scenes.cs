@@ -44,9 +44,6 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => active;
 
-        internal static Scene SceneOf(int handle) =>
-            handle == active.handle ? active : new Scene { handle = handle, buildIndex = -1, name = handle == DontDestroyHandle ? "DontDestroyOnLoad" : "" };
-
         public static void LoadScene(int buildIndex) => Activate(buildIndex);
 
         /// <summary>Progress rises to 0.9 over a few frames, then waits for allowSceneActivation.</summary>

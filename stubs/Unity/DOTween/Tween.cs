@@ -62,17 +62,9 @@ namespace DG.Tweening
 
         internal static void Invoke(TweenCallback callback)
         {
-            if (callback == null)
+            if (callback != null)
             {
-                return;
-            }
-            try
-            {
-                callback();
-            }
-            catch (Exception e)
-            {
-                Debug.LogError(e);
+                Engine.Guard(() => callback());
             }
         }
     }

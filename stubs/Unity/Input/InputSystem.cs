@@ -39,16 +39,7 @@ namespace UnityEngine.InputSystem
                 return enabled;
             var context = new CallbackContext(this, value);
             foreach (Action<CallbackContext> handler in performed.GetInvocationList())
-            {
-                try
-                {
-                    handler(context);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogError(e);
-                }
-            }
+                Engine.Guard(() => handler(context));
             return true;
         }
 

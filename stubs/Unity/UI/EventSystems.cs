@@ -77,7 +77,7 @@ namespace UnityEngine.EventSystems
                 if (handler is Selectable selectable && !selectable.IsPressable())
                     continue;
                 handled = true;
-                Run(() => handler.OnPointerClick(data));
+                Engine.Guard(() => handler.OnPointerClick(data));
             }
             return handled;
         }
@@ -186,20 +186,8 @@ namespace UnityEngine.EventSystems
         {
             var handlers = Handlers<T>(go);
             foreach (var handler in handlers)
-                Run(() => call(handler));
+                Engine.Guard(() => call(handler));
             return handlers.Count > 0;
-        }
-
-        private static void Run(Action action)
-        {
-            try
-            {
-                action();
-            }
-            catch (Exception e)
-            {
-                Debug.LogError(e);
-            }
         }
     }
 }
