@@ -63,13 +63,19 @@ namespace Host
             return found;
         }
 
-        /// <summary>The last active object (the topmost window's) whose path is NAME or ends with /NAME.</summary>
+        /// <summary>
+        /// The last active object (the topmost window's) whose path is NAME or ends with /NAME;
+        /// failing that, the last active button whose label text is NAME.
+        /// </summary>
         public static GameObject Find(string name)
         {
-            GameObject found = null;
+            GameObject found = null, labelled = null;
             foreach (var (path, go) in Active())
+            {
                 if (path == name || path.EndsWith("/" + name)) found = go;
-            return found;
+                else if (go.GetComponent<Button>() && go.GetComponentInChildren<TMP_Text>()?.text == name) labelled = go;
+            }
+            return found ? found : labelled;
         }
 
         private static IEnumerable<(string path, GameObject go)> Active()
@@ -120,7 +126,8 @@ namespace Host
                              (a.OneShots.Count > 0 ? " one-shots " + string.Join(",", a.OneShots.Select(o => o.name)) : ""),
             AudioManager m => "mixer " + string.Join(" ", m.Mixer.Values.Select(p => $"{p.Key}={F(p.Value)}")),
             Animator a => $"animator State {a.GetInteger("State")} trigger {a.LastTrigger ?? "none"}",
-            LineRenderer l => $"ring {l.positionCount} points width {F(l.startWidth)} colour {l.startColor}",
+            LineRenderer l => $"ring {l.positionCount} points width {F(l.startWidth)} colour {l.startColor}" +
+                              (l.positionCount > 0 ? $" point0 {l.GetPosition(0)}" : ""),
             Camera => $"rotation {c.transform.localRotation.eulerAngles}",
             ScrollRect r => $"scroll {F(r.verticalNormalizedPosition)}",
             CardDropView card when card.Data != null => $"card {card.Data.Symbol}/{card.Data.AltSymbol}/{card.Data.ResultSymbol} {card.State}" +

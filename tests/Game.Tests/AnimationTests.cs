@@ -62,10 +62,10 @@ namespace Game.Tests
         {
             Run("wait 1");
             var ring = Get<LineRenderer>("Cursor");
-            var before = ring.Positions.ToArray();
+            string Shown() => Run("show").Split('\n').Single(l => l.StartsWith("Cursor: ring 100 points"));
+            var before = Shown();
             Run("wait 0.1");
-            Assert.Equal(100, ring.positionCount);
-            Assert.NotEqual(before, ring.Positions.ToArray());
+            Assert.NotEqual(before, Shown());
 
             Get<CursorWaveAnimator>("Cursor").PlayPreset(WavePreset.Star);
             Run("wait 1.5");

@@ -173,6 +173,10 @@ namespace Game.Tests
             Assert.NotNull(Find("Dialogue/Line"));
             Assert.Equal(Level.GetCurrentLevel().EndDialogue, Core.Get<LocModule>().NextDialogue);
             Assert.NotNull(Find("GameOverlay/Victory/Page/Ok"));
+
+            // The end dialogue's window tag leads on to the Menu.
+            Run("click Panel", "wait 2");
+            Assert.True(Get<Button>("Menu/Play").interactable);
         }
 
         [Fact]
@@ -188,17 +192,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job20_Level2PlaysLevelOnesDeckAndMessages()
+        public void Job20_Level2AndLevel1PickTheLevelPlayed()
         {
             EnterGame();
-            Run("click Pause", "wait 1", "click Level2", "click Close", "wait 1");
-            Player.ChangeHp(-9);
-            Run("wait 2", "click Retry", "wait 8");
+            foreach (var (button, id) in new[] { ("Level2", 1), ("Level1", 0) })
+            {
+                Run("click Pause", "wait 1", "click " + button, "click Close", "wait 1");
+                Player.ChangeHp(-9);
+                Run("wait 2", "click Retry", "wait 8");
 
-            Assert.Equal(1, Level.LevelId);
-            Assert.Equal(Level.Data.Levels[1].Messages[0].Symbols, Bubble());
-            Assert.All(Hand(), k => Assert.Contains(k, Deck()));
-            Assert.Equal(Level.Data.Levels[1].PlayerHp, Player.Hp);
+                Assert.Equal(id, Level.LevelId);
+                Assert.Equal(Level.Data.Levels[id].Messages[0].Symbols, Bubble());
+                Assert.All(Hand(), k => Assert.Contains(k, Deck()));
+                Assert.Equal(Level.Data.Levels[id].PlayerHp, Player.Hp);
+            }
         }
 
         [Fact]

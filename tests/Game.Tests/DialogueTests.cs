@@ -47,7 +47,8 @@ namespace Game.Tests
             Assert.True(Text("Dialogue/Line").Length < "Я говорю".Length);
             Assert.True(!NextOn && ArrowAlpha == 0);
 
-            Run("wait 2");
+            // The whole-window Panel skips the typing at once, then advances.
+            Run("click Panel", "wait 0.05");
             Assert.Equal("Я говорю <color=red>символами.", Text("Dialogue/Line"));
             Assert.True(NextOn && ArrowAlpha == 1);
 
@@ -57,19 +58,18 @@ namespace Game.Tests
             Assert.Contains("nothing took it", Run("click Next"));
 
             // A choice clicked while the line types is refused and hurries the typing instead.
-            Run("click Choice", "wait 0.2");
+            // A choice is clicked by its label.
+            Run("click Да", "wait 0.2");
             Assert.Equal("Сыграем?", Text("Dialogue/Line"));
             Assert.True(choices.GetChild(1).gameObject.activeSelf);
 
-            Run("click Choice", "wait 2");
-            Assert.Equal("Жаль. Тогда позже.", Text("Dialogue/Line"));
+            Run("click Да", "wait 3");
+            Assert.Equal("Отлично! Брось карту в облако.", Text("Dialogue/Line"));
             Assert.False(choices.GetChild(1).gameObject.activeSelf);
-            Run("click Next", "wait 2");
-            Assert.Equal("Пока!", Text("Dialogue/Line"));
 
-            // After the last line the dialogue stops.
+            // Its exit tag stops the dialogue at the next click.
             Run("click Next", "wait 1");
-            Assert.Equal("Пока!", Text("Dialogue/Line"));
+            Assert.Equal("Отлично! Брось карту в облако.", Text("Dialogue/Line"));
             Assert.False(Dialogue.Typing);
         }
 
@@ -152,7 +152,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChoiceTargetsLineParameterMinusOneThenPlaysTheNextAndExitStops()
+        public void ChoiceTargetsLineParameterMinusOneThenPlaysTheNextAndTheLastLineStops()
         {
             Run("wait 2");
             var tags = new TagReader(Dialogue);
@@ -165,15 +165,18 @@ namespace Game.Tests
             Run("wait 3");
             Assert.Equal("Я говорю <color=red>символами.", Text("Dialogue/Line"));
 
-            // "4" sets index 3, and line 4 plays: the intro's "Да" answer, which ends with exit.
-            tags.Read("choice:Да:4");
+            // "5" sets index 4, and line 5 plays: the intro's "Нет" answer, then its last line.
+            tags.Read("choice:Нет:5");
             Run("wait 0.1");
             EventSystem.Click(choices.GetChild(0).gameObject);
             Run("wait 3");
-            Assert.Equal("Отлично! Брось карту в облако.", Text("Dialogue/Line"));
+            Assert.Equal("Жаль. Тогда позже.", Text("Dialogue/Line"));
+            Run("click Next", "wait 2");
+            Assert.Equal("Пока!", Text("Dialogue/Line"));
 
+            // After the last line the dialogue stops.
             Run("click Next", "wait 1");
-            Assert.Equal("Отлично! Брось карту в облако.", Text("Dialogue/Line"));
+            Assert.Equal("Пока!", Text("Dialogue/Line"));
             Assert.False(Dialogue.Typing);
         }
 
@@ -212,7 +215,7 @@ namespace Game.Tests
             Assert.Equal("night", Get<Image>("Dialogue/Bg").sprite.name);
             Assert.Equal(1, Get<CanvasGroup>("Dialogue/Bg").alpha);
             Run("click Next", "wait 2");
-            Assert.NotNull(Find("Gallery/Pages"));
+            Assert.NotNull(Find("Menu/Play"));
             Assert.Null(Find("Dialogue"));
 
             Core.Get<LocModule>().StartDialogue("end_2", "Dialogue", false);

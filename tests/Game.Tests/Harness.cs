@@ -8,12 +8,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Starts the host's game on a fresh engine with empty prefs and types commands into it.</summary>
-    public abstract class Harness
+    /// <summary>Starts the host's game on a fresh engine with empty prefs and types commands into it; deletes the prefs file at the end.</summary>
+    public abstract class Harness : IDisposable
     {
         protected readonly string PrefsFile = Path.Combine(Path.GetTempPath(), $"game-tests-{Guid.NewGuid():N}.json");
 
         protected Harness() => Scenes.Boot(PrefsFile);
+
+        public void Dispose() => File.Delete(PrefsFile);
 
         /// <summary>Runs host commands and returns what they printed.</summary>
         protected static string Run(params string[] commands)

@@ -73,7 +73,7 @@ namespace Game.Tests
         public void Job18_GalleryKeyTogglesThePagesAndScrollPagesThem()
         {
             PlayerPrefs.SetString("intro", "");
-            Run("wait 1", "click Gallery", "wait 1");
+            Run("wait 1", "click Gallery", "wait 1", "click Close", "wait 1", "click Gallery", "wait 1");
             Assert.True(Shown("Pages/P1") && !Shown("Pages/P2"));
 
             Run("key Scroll 1 0", "wait 0.5");

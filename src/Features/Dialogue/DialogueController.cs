@@ -277,9 +277,9 @@ namespace Features.Dialogue
 
             while (i < line.Length)
             {
-                // Yields every character, so even a skipped line takes one frame per character or
-                // tag.
-                yield return null;
+                // A skipped line types the rest at once.
+                if (!skip)
+                    yield return null;
 
                 var c = line[i];
                 if (c.Equals(tagOpen))

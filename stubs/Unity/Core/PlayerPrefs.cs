@@ -13,7 +13,7 @@ namespace UnityEngine
 
         /// <summary>The file of a real run: under the user's local data folder, so another HOME is a fresh install.</summary>
         public static string DefaultFile =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "card-ball-game", "prefs.json");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "card-ball-game", "prefs.json");
 
         internal static void Open(string path)
         {
