@@ -69,13 +69,10 @@ namespace Host
         /// </summary>
         public static GameObject Find(string name)
         {
-            GameObject found = null, labelled = null;
+            GameObject found = null;
             foreach (var (path, go) in Active())
-            {
                 if (path == name || path.EndsWith("/" + name)) found = go;
-                else if (go.GetComponent<Button>() && go.GetComponentInChildren<TMP_Text>()?.text == name) labelled = go;
-            }
-            return found ? found : labelled;
+            return found ? found : Active().LastOrDefault(a => a.go.GetComponent<Button>() && a.go.GetComponentInChildren<TMP_Text>()?.text == name).go;
         }
 
         private static IEnumerable<(string path, GameObject go)> Active()
