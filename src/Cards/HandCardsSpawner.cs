@@ -24,24 +24,24 @@ namespace Cards
     protected virtual void OnInited() => SpawnCards();
 
     /// <summary>
-    /// Async void: callers cannot await the deal, and cards are set up one slot after another.
+    /// Cards are set up one slot after another.
     /// </summary>
-    protected virtual async void SpawnCards()
+    protected virtual async Awaitable SpawnCards()
     {
       foreach (CardDropView slot in slots)
         await slot.SetupNextCard();
     }
 
     /// <summary>
-    /// All exit animations finish before a new hand is dealt; the returned task completes before
-    /// the new cards have finished dealing.
+    /// All exit animations finish before a new hand is dealt; the returned task completes once the
+    /// new cards have been dealt.
     /// </summary>
     public virtual async Awaitable ResetHand()
     {
       foreach (CardDropView slot in slots)
         await slot.EndAnimation();
 
-      SpawnCards();
+      await SpawnCards();
     }
   }
 }

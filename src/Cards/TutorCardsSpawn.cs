@@ -30,12 +30,12 @@ namespace Cards
     /// <summary>
     /// Each deal restarts the tutorial and refills the highlight queue from the serialized list.
     /// </summary>
-    protected override void SpawnCards()
+    protected override Awaitable SpawnCards()
     {
       module.StartTutorial();
       interacts = new Queue<Data.CardData>(interactList);
 
-      base.SpawnCards();
+      return base.SpawnCards();
     }
 
     /// <summary>

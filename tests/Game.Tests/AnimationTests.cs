@@ -158,6 +158,22 @@ namespace Game.Tests
             Assert.Equal((2, 1), (started, completed));
             Assert.True(fade.IsCompleted && !fade.IsPlaying);
             Assert.Equal(1f, group.alpha);
+
+            // A fade to zero lets clicks through once it ends.
+            animator.Play("End");
+            Run("wait 0.5");
+            Assert.False(group.blocksRaycasts);
+
+            // A Stop during the start delay cancels the run.
+            typeof(AbstractAnimation).GetField("startDelay", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(fade, 0.5f);
+            animator.Play("Start");
+            animator.Stop("Start");
+            Run("wait 1");
+            Assert.False(fade.IsPlaying);
+            Assert.Equal(0f, group.alpha);
+
+            // The intro's Bg and Spr share the name FadeIn; the second never played, yet stops.
+            Get<BaseAnimator>("Dialogue").StopAll();
         }
 
         [Fact]

@@ -149,6 +149,13 @@ namespace Game.Tests
             Run("wait 1.5");
             Assert.True(second.isPlaying && second.volume > 0.95f);
             Assert.Null(first.clip);
+
+            // Stopping them all (as a scene load does) and replaying one within its delay keeps it.
+            Model.StopFadedSound();
+            Run("wait 0.2");
+            Model.PlayFadedSound(Sounds.Match);
+            Run("wait 2");
+            Assert.True(second.isPlaying && second.volume > 0.95f);
         }
 
         [Fact]

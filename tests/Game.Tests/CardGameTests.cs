@@ -145,7 +145,9 @@ namespace Game.Tests
             Run("click Reset");
             Assert.Equal(1, Player.Resets);
             Assert.Equal("reset_1", Get<Image>("GameOverlay/Reset/Icon").sprite.name);
-            Run("wait 2");
+            // A click while the new hand is still being dealt is ignored.
+            Run("wait 0.8", "click Reset", "wait 1.2");
+            Assert.Equal(1, Player.Resets);
             // The rest of the deck's round: none of the first hand again.
             Assert.Empty(Hand().Intersect(first));
 

@@ -99,6 +99,9 @@ namespace Game.Tests
             // Dialogue files have no id column.
             var lines = csv.GetText(new TextAsset("Раз;One\nДва;Two"), Language.English);
             Assert.Equal(new List<string> { "One", "Two" }, lines);
+            // A short row or a closing newline gives an empty line, so later rows keep their index.
+            lines = csv.GetText(new TextAsset("Раз\nДва;Two\n"), Language.English);
+            Assert.Equal(new List<string> { "", "Two", "" }, lines);
         }
 
         [Fact]

@@ -57,7 +57,12 @@ namespace Game.Tests
         public void Job3_PlayLoadsGameWithLevelModuleAndOverlayAndASecondLoadResetsTheLevel()
         {
             PlayerPrefs.SetString("_tutor", "");
-            Run("wait 2", "click Play", "wait 6");
+            Run("wait 2");
+            // A second Add while the first initializes makes no second module.
+            Core.World.Add<LevelModule>();
+            Core.World.Add<LevelModule>();
+            Run("click Play", "wait 6");
+            Assert.Empty(UnityEngine.Debug.Errors);
 
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
             Assert.Equal(1f, Time.timeScale);
@@ -84,6 +89,7 @@ namespace Game.Tests
 
             Engine.Shutdown();
             Assert.Empty(Engine.Roots);
+            Assert.Empty(Core.World.Modules);
             var prefs = JsonDocument.Parse(File.ReadAllText(PrefsFile)).RootElement;
             Assert.Equal(0.25f, prefs.GetProperty("masterVolume").GetSingle());
             Assert.Equal(0, prefs.GetProperty("Language").GetInt32());
@@ -182,6 +188,30 @@ namespace Game.Tests
             Run("wait 0.5");
             Assert.False(Shown("Credits"));
             Assert.True(Shown("Settings"));
+
+            // A scene that loads while a window opens gets its own window, and only that one.
+            PlayerPrefs.SetString("_tutor", "");
+            _ = windows.Open("Gallery", false);
+            Run("click Play", "wait 8");
+            Assert.True(Shown("GameOverlay"));
+            Assert.False(windows.Busy);
+            _ = windows.Close();
+            Run("wait 0.5");
+            Assert.True(Shown("GameOverlay"));
+        }
+
+        [Fact]
+        public void LoadersShareOverlappingLoadsOfAKey()
+        {
+            Run("wait 2");
+            var windows = new ObjectLoader<Window>();
+            var texts = new AssetLoader<TextAsset>();
+            const string settings = "Assets/Features/UI/Prefabs/Settings.prefab", intro = "Assets/Features/Loc/Data/intro.csv";
+            var windowLoads = new[] { windows.GetAsset(settings), windows.GetAsset(settings) };
+            var textLoads = new[] { texts.GetAsset(intro), texts.GetAsset(intro) };
+            Run("wait 0.1");
+            Assert.Same(windowLoads[0].Result, windowLoads[1].Result);
+            Assert.Same(textLoads[0].Result, textLoads[1].Result);
         }
 
         [Fact]

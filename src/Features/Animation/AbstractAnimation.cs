@@ -53,8 +53,7 @@ namespace Features.Animation
         }
 
         /// <summary>
-        /// Async void: the start delay is awaited without a token, so a Stop or destroy during the
-        /// delay does not cancel the sequence built after it.
+        /// Async void: a Stop or destroy during the start delay cancels the sequence built after it.
         /// </summary>
         public virtual async void Play()
         {
@@ -76,6 +75,8 @@ namespace Features.Animation
             if (startDelay > 0)
             {
                 await Awaitable.WaitForSecondsAsync(startDelay);
+                if (!IsPlaying || !this)
+                    return;
             }
                 
             CreateAnimationSequence();
@@ -97,6 +98,9 @@ namespace Features.Animation
 
         public virtual void Stop()
         {
+            // One that never played is initialised first, so ResetState has what it resets.
+            if (!Loaded)
+                Init();
             KillAnimation();
             IsPlaying = false;
             IsCompleted = false;

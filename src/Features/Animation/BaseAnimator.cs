@@ -22,7 +22,7 @@ namespace Features.Animation
             foreach (var animation in _allAnimations)
             {
                 // Only the first animation of each name is initialised here; the others initialise
-                // on their first Play.
+                // on their first Play or Stop.
                 if (!_animationsByName.ContainsKey(animation.Name))
                 {
                     

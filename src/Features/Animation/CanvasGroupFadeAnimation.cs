@@ -30,13 +30,14 @@ namespace Features.Animation
             this.AnimationSequence = DOTween.Sequence();
             
             _canvasGroup.alpha = startAlpha;
-            // Input is blocked for the whole fade, including a fade to zero.
+            // Input is blocked for the whole fade; a fade to zero lets clicks through once it ends.
             _canvasGroup.blocksRaycasts = true;
 
             this.AnimationSequence.Append(
                 _canvasGroup.DOFade(targetAlpha, duration)
                     .SetEase(easeType)
                     .SetUpdate(true));
+            this.AnimationSequence.AppendCallback(() => _canvasGroup.blocksRaycasts = targetAlpha > 0.01f);
         }
 
         protected override void ResetState()

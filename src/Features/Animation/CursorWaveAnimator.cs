@@ -169,7 +169,7 @@ namespace Features.Animation
         }
         Harmonic GetZeroHarmonic()
         {
-            return new Harmonic(0f, 1f, 0f);
+            return new Harmonic(0f, 1f, 0f) { minAmplitude = 0f, maxAmplitude = 0f };
         }
 
         /// <summary>

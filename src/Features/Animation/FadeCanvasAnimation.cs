@@ -35,14 +35,15 @@ namespace Features.Animation
             if (coroutine != null)
             {
                 StopCoroutine(coroutine);
+                coroutine = null;
             }
         }
         
         protected virtual void Play(float startValue = 0f, float targetValue = 1f)
         {
             // An inactive object cannot start coroutines; the equality check skips a fade to the
-            // value already shown.
-            if (!gameObject.activeSelf || targetValue == canvasGroup.alpha) return;
+            // value already shown while no fade is running.
+            if (!gameObject.activeSelf || targetValue == canvasGroup.alpha && coroutine == null) return;
             if (coroutine != null)
             {
 

@@ -23,7 +23,8 @@ namespace Features.Audio {
         [SerializeField] private AnimationCurve animationCurve;
         [SerializeField][Range(0.1f,3.0f)] private float crossTime = 1.0f;
         /// <summary>
-        /// Shared 0.5 s realtime wait used before each looping-sound fade-out.
+        /// The 0.5 s realtime wait before each looping-sound fade-out; each fade-out waits on its own
+        /// copy.
         /// </summary>
         private WaitForSecondsRealtime delay = new WaitForSecondsRealtime(0.5f);
         [SerializeField] private AudioSource bgmSource;
@@ -144,14 +145,15 @@ namespace Features.Audio {
 
         #region Sfx
         public void StopFadedSound(){
-            // Calls StopPlay directly, so InExit is not set here.
+            // Marks each sound as exiting, so a replay during its fade-out fades it back in.
             foreach (var sound in playing)
             {
+                sound.Value.InExit = true;
                 StopPlay(sound.Value, sound.Key);
             }
         }
         private IEnumerator SfxFadeOut(CoroutineWrap cor, Sounds sounds){
-            yield return delay;
+            yield return new WaitForSecondsRealtime(delay.waitTime);
 
             yield return FadeEffect(cor.Source.volume,0.0f, cor.Source, sfxCrossTime);
             

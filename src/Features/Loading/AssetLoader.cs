@@ -14,6 +14,7 @@ namespace Features.Loading
         protected int maxCapacity;
 
         protected Dictionary<string, T> loaded = new();
+        protected Dictionary<string, Task<T>> loading = new();
         protected Stack<string> last = new();
         protected Queue<UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationHandle<T>> handles = new();
 
@@ -25,13 +26,16 @@ namespace Features.Loading
         }
 
         /// <summary>
-        /// Concurrent requests for the same missing key both load, and the second Add throws.
+        /// Concurrent requests for the same missing key share one load.
         /// </summary>
         public virtual async Task<T> GetAsset(string assetKey)
         {
             if (!loaded.ContainsKey(assetKey))
             {
-                loaded.Add(assetKey, await Load(assetKey));
+                if (!loading.TryGetValue(assetKey, out var task))
+                    loading.Add(assetKey, task = Load(assetKey));
+                try { loaded[assetKey] = await task; }
+                finally { loading.Remove(assetKey); }
             }
 
             return loaded[assetKey];
@@ -61,6 +65,7 @@ namespace Features.Loading
         public void Clear()
         {
             loaded.Clear();
+            last.Clear();
             while (handles.Count > 0)
                 handles.Dequeue().Release();
         }

@@ -18,6 +18,7 @@ namespace Features.Loading
         protected Transform parent;
 
         protected Dictionary<string, T> loaded = new();
+        protected Dictionary<string, Task<T>> loading = new();
         protected Stack<string> last = new();
         protected Queue<AsyncOperationHandle<GameObject>> handles = new();
 
@@ -33,14 +34,16 @@ namespace Features.Loading
         }
 
         /// <summary>
-        /// Two overlapping calls for the same uncached key both load, and the second Add throws on
-        /// the duplicate key.
+        /// Overlapping calls for the same uncached key share one load and one instance.
         /// </summary>
         public virtual async Task<T> GetAsset(string assetKey)
         {
             if (!loaded.ContainsKey(assetKey))
             {
-                loaded.Add(assetKey, await Load(assetKey));
+                if (!loading.TryGetValue(assetKey, out var task))
+                    loading.Add(assetKey, task = Load(assetKey));
+                try { loaded[assetKey] = await task; }
+                finally { loading.Remove(assetKey); }
             }
 
             return loaded[assetKey];
@@ -71,6 +74,7 @@ namespace Features.Loading
         public void Clear()
         {
             loaded.Clear();
+            last.Clear();
             while (handles.Count > 0)
                 handles.Dequeue().Release();
         }

@@ -28,14 +28,15 @@ namespace Features.Localization
     }
 
     /// <summary>
-    /// Unlike Load, this reads column (int)key, with no id offset and no row length check.
+    /// Unlike Load, this reads column (int)key, with no id offset; a short row gives an empty line,
+    /// so every row keeps its index.
     /// </summary>
     public List<string> GetText(TextAsset asset, Language key)
     {
       List<string> text = new();
       
       asset.text.Split(row_separator).ToList()
-        .ForEach(line => text.Add(line.Split(line_separator)[(int)key]));
+        .ForEach(line => text.Add(line.Split(line_separator).ElementAtOrDefault((int)key) ?? string.Empty));
 
       return text;
     }

@@ -28,7 +28,8 @@ namespace Features.Modules {
             module = await LoadModule<T>();
             OnModuleInited();
             
-            UpdateView();
+            // Disabled or destroyed meanwhile: the next OnEnable updates the view instead.
+            if(isActiveAndEnabled) UpdateView();
         }
         protected virtual async Awaitable<T1> LoadModule<T1>() where T1 : AbstractModule{
             // Polls every 0.1 s until the module is registered; World.Add registers only after

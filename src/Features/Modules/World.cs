@@ -10,6 +10,7 @@ namespace Features.Modules
         /// namespaces collide.
         /// </summary>
         protected Dictionary<string, AbstractModule> modules = new Dictionary<string, AbstractModule>();
+        private readonly HashSet<string> initializing = new HashSet<string>();
         public IReadOnlyDictionary<string, AbstractModule> Modules => modules;
 
         public Core Behaviour { get; private set; }
@@ -32,12 +33,13 @@ namespace Features.Modules
                 modules[typeof(T).Name].Reset();
                 return;
             }
+            // A second Add of the same type while the first initializes is ignored.
+            if(!initializing.Add(typeof(T).Name)) return;
             T module = new T();
 
             await module.Initialize(this);
             
-            // Added after initialization, so a second Add of the same type during that await also
-            // creates one, and this Add would then throw on the duplicate key.
+            initializing.Remove(typeof(T).Name);
             modules.Add(typeof(T).Name, module);
         }
         public void Remove<T>()where T : AbstractModule
@@ -50,11 +52,12 @@ namespace Features.Modules
         }
         public void RemoveAll()
         {
-            // Disposes every module but leaves them in the dictionary.
+            // Disposes every module and unregisters it.
             foreach (var module in modules)
             {
                 module.Value.Dispose();
             }
+            modules.Clear();
         }
         public T Get<T>() where T : AbstractModule
         {

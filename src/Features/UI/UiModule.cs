@@ -31,7 +31,6 @@ namespace Features.UI
             curHandle = Addressables.LoadAssetAsync<Texture2D>(curPath);
             var result = await curHandle.Task;
             SelectCursor = result;
-            curHandle.Release();
 
             // This loop never ends if LoadingController.Instance is never set.
             while (LoadingController.Instance == null)
@@ -47,6 +46,8 @@ namespace Features.UI
         {
             base.Dispose();
             WindowController.Dispose();
+            // Held until now, so SelectCursor stays loaded while the module lives.
+            curHandle.Release();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace ZenviRen.Features.UI
         /// </summary>
         [Header("Настройки диапазона"), Tooltip("Нормализованная позиция, с которой начинается прокрутка (0 = низ, 1 = верх)")]
         [SerializeField]
-        private float startPosition;
+        private float startPosition = 1f;
 
         [Header("Настройки прокрутки"), Tooltip("Скорость прокрутки (единиц в секунду)")]
         [SerializeField] private float scrollSpeed = 30f;
@@ -25,7 +25,7 @@ namespace ZenviRen.Features.UI
         
         [Tooltip("Нормализованная позиция, где прокрутка останавливается")]
         [SerializeField]
-        private float endPosition = 1f;
+        private float endPosition;
 
         /// <summary>
         /// Multiplies scrollSpeed in Scroll and can be changed at runtime.

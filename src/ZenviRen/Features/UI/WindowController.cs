@@ -7,6 +7,10 @@ namespace ZenviRen.Features.UI {
         private const string prefabPath = "Assets/Features/UI/Prefabs/";
         private ObjectLoader<Window> loader;
         private bool busy;
+        /// <summary>
+        /// Counts CloseAll calls, so a transition begun before one does not push onto the new stack.
+        /// </summary>
+        private int closes;
         public bool Busy => busy;
         /// <summary>
         /// User is navigating through the window
@@ -32,6 +36,8 @@ namespace ZenviRen.Features.UI {
             else Open("GameOverlay");
         }
         public void CloseAll() {
+            closes++;
+            busy = false;
             loader.Clear();
             history.Clear();
             order.Clear();
@@ -76,6 +82,7 @@ namespace ZenviRen.Features.UI {
         /// Load or Instantiate
         /// </summary>
         private async Awaitable OpenWin(string window, bool closePrevious = true) {
+            var close = closes;
             // history and order are pushed and popped together, so order.Peek() always names the
             // window on top of history.
             if (closePrevious)
@@ -86,6 +93,7 @@ namespace ZenviRen.Features.UI {
 
             var win = await loader.GetAsset($"{prefabPath}{window}.prefab");
             await win.Open();
+            if (close != closes) return;
             history.Push(win);
             order.Push(window);
             busy = false;
