@@ -171,6 +171,12 @@ namespace Game.Tests
             Run("wait 1");
             Assert.False(fade.IsPlaying);
             Assert.Equal(0f, group.alpha);
+            // A Play after that Stop, still within the first delay, makes one run, not two.
+            animator.Play("Start");
+            animator.Stop("Start");
+            animator.Play("Start");
+            Run("wait 1");
+            Assert.Equal(3, started);
 
             // The intro's Bg and Spr share the name FadeIn; the second never played, yet stops.
             Get<BaseAnimator>("Dialogue").StopAll();

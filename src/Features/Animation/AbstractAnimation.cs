@@ -35,6 +35,9 @@ namespace Features.Animation
         public bool IsCompleted { get; protected set; }
         public bool Loaded { get; protected set; }
 
+        // Counts Stops, so a run whose start delay outlives a Stop knows it was cancelled.
+        private int stops;
+
         protected virtual void Start()
         {
             if (playOnAwake)
@@ -53,7 +56,8 @@ namespace Features.Animation
         }
 
         /// <summary>
-        /// Async void: a Stop or destroy during the start delay cancels the sequence built after it.
+        /// Async void: a Stop or destroy during the start delay cancels the sequence built after it,
+        /// even when a new Play follows that Stop.
         /// </summary>
         public virtual async void Play()
         {
@@ -68,6 +72,7 @@ namespace Features.Animation
 
             // Kills any leftover sequence and resets to the start state before a new run.
             Stop();
+            int run = stops;
 
             IsPlaying = true;
             IsCompleted = false;
@@ -75,7 +80,7 @@ namespace Features.Animation
             if (startDelay > 0)
             {
                 await Awaitable.WaitForSecondsAsync(startDelay);
-                if (!IsPlaying || !this)
+                if (run != stops || !this)
                     return;
             }
                 
@@ -101,6 +106,7 @@ namespace Features.Animation
             // One that never played is initialised first, so ResetState has what it resets.
             if (!Loaded)
                 Init();
+            stops++;
             KillAnimation();
             IsPlaying = false;
             IsCompleted = false;

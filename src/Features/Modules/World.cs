@@ -37,9 +37,8 @@ namespace Features.Modules
             if(!initializing.Add(typeof(T).Name)) return;
             T module = new T();
 
-            await module.Initialize(this);
-            
-            initializing.Remove(typeof(T).Name);
+            try { await module.Initialize(this); }
+            finally { initializing.Remove(typeof(T).Name); }
             modules.Add(typeof(T).Name, module);
         }
         public void Remove<T>()where T : AbstractModule
