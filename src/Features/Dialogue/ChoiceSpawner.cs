@@ -1,48 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Cards;
 using Features.Spawner;
 
 namespace Features.Dialogue
 {
-    /// <summary>
-    /// Advances the dialogue on click. The click is disabled while choices are shown.
-    /// </summary>
-    public sealed class DialogueClickButton : AbstractButton
-    {
-        private DialogueController dialogueController;
-
-        protected override void Awake()
-        {
-            base.Awake();
-            dialogueController = GetComponentInParent<DialogueController>();
-        }
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            dialogueController.OnChoice += OnChoice;
-        }
-
-        private void OnChoice(bool isChoice)
-        {
-            // Disables only the Button component, so the GameObject stays visible.
-            button.enabled = !isChoice;
-        }
-
-        protected override void OnClick()
-        {
-            dialogueController.PlayNext();
-        }
-
-        protected override void OnDisable()
-        {
-            base.OnDisable();
-            dialogueController.OnChoice -= OnChoice;
-        }
-    }
-
     /// <summary>
     /// Spawns one pooled button per choice tag and passes the chosen line index back to the
     /// controller.
@@ -112,5 +74,4 @@ namespace Features.Dialogue
             controller.OnChoiceAdd -= AddChoice;
         }
     }
-
 }
