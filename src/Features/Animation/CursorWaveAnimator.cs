@@ -286,7 +286,7 @@ namespace Features.Animation
         /// Blends colours and width over transitionDuration, then applies the preset's animation
         /// type only once the tween is over.
         /// </summary>
-        IEnumerator ChangeCol(Color f, Color s, float width, AnimationType type)
+        IEnumerator ChangeCol(Color newStartColor, Color newEndColor, float width, AnimationType type)
         {
         
             float startWidth = lineRenderer.startWidth;
@@ -299,8 +299,8 @@ namespace Features.Animation
                 elapsed += Time.unscaledDeltaTime;
                 float t = elapsed / transitionDuration;
             
-                lineRenderer.startColor = Color.Lerp(startC, f, t);
-                lineRenderer.endColor = Color.Lerp(endC, s, t);
+                lineRenderer.startColor = Color.Lerp(startC, newStartColor, t);
+                lineRenderer.endColor = Color.Lerp(endC, newEndColor, t);
                 lineRenderer.startWidth = lineRenderer.endWidth = Mathf.Lerp(startWidth, width, t);
             
                 // Stops early if the object is disabled, but the animation type is still applied

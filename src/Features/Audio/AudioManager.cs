@@ -38,7 +38,7 @@ namespace Features.Audio {
         [SerializeField] private AudioMixerGroup sfxMixerGroup;
         private Queue<CoroutineWrap> fadeQueue;
         private GameObject fadedSourceGm;
-        private CoroutineWrap coroutine;
+        private CoroutineWrap bgm;
         private AudioClip targetBgm;
         private bool bgmStop;
 
@@ -66,7 +66,7 @@ namespace Features.Audio {
             
             fadeQueue = new Queue<CoroutineWrap>(fadePool);
 
-            coroutine = new CoroutineWrap(bgmSource);
+            bgm = new CoroutineWrap(bgmSource);
         }
 
         #region Bgm
@@ -75,27 +75,27 @@ namespace Features.Audio {
             // Blocks PlayMusic(clip) until PlayMusic() clears the flag, so scene changes do not
             // restart stopped music.
             bgmStop = true;
-            if(coroutine.Coroutine != null) StopCoroutine(coroutine.Coroutine);
+            if(bgm.Coroutine != null) StopCoroutine(bgm.Coroutine);
 
-            coroutine.Coroutine = StartCoroutine(FadeOut(coroutine, crossTime));
+            bgm.Coroutine = StartCoroutine(FadeOut(bgm, crossTime));
         }
 
         public void PlayMusic(){
             bgmStop = false;
-            if(coroutine.Coroutine != null) StopCoroutine(coroutine.Coroutine);
+            if(bgm.Coroutine != null) StopCoroutine(bgm.Coroutine);
 
             // Resumes the last requested track, including one requested while stopped.
             bgmSource.clip = targetBgm;
-            coroutine.Coroutine = StartCoroutine(FadeIn(coroutine, crossTime));
+            bgm.Coroutine = StartCoroutine(FadeIn(bgm, crossTime));
         }
         public void PlayMusic(AudioClip clip){
             targetBgm = clip;
             if(bgmStop) return;
             // Stopping the running fade lets the next one start from the current volume, whatever
             // it is.
-            if(coroutine.Coroutine != null) StopCoroutine(coroutine.Coroutine);
+            if(bgm.Coroutine != null) StopCoroutine(bgm.Coroutine);
 
-            coroutine.Coroutine = StartCoroutine(CrossVolume(clip, coroutine, crossTime));
+            bgm.Coroutine = StartCoroutine(CrossVolume(clip, bgm, crossTime));
         }
         
         private IEnumerator FadeOut(CoroutineWrap cor, float duration, WaitForSecondsRealtime delay = null){

@@ -35,7 +35,7 @@ namespace Features.Dialogue
         [SerializeField]
         private AnimatedImageView sprImage;
 
-        private List<string> lyrics = new ();
+        private List<string> lines = new ();
         private int index = -1;
         private bool typing;
         private float textSpeed = 0.025f;
@@ -143,8 +143,8 @@ namespace Features.Dialogue
         private async void Initialize()
         {
             index = -1;
-            lyrics.Clear();
-            lyrics.AddRange(await module.GetLocalizedText());
+            lines.Clear();
+            lines.AddRange(await module.GetLocalizedText());
             currentDialogue = module.NextDialogue;
             PlayNext();
         }
@@ -162,7 +162,7 @@ namespace Features.Dialogue
             {
                 // An exit tag or the end of the lines stops the dialogue. Stop only clears
                 // currentDialogue, so the next Play reloads.
-                if (exit || (index + 1) >= lyrics.Count)
+                if (exit || (index + 1) >= lines.Count)
                 {
                     Stop();
                     return;
@@ -209,7 +209,7 @@ namespace Features.Dialogue
             IsChoice = true;
             OnChoiceAdd.Invoke(
                 content,
-                int.TryParse(parameter, out int numb) ? numb - 1 : index);
+                int.TryParse(parameter, out int number) ? number - 1 : index);
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace Features.Dialogue
         private IEnumerator TypePause(float seconds)
         {
             yield return new WaitForSecondsRealtime(seconds);
-            coroutine = StartCoroutine(Typer(lyrics[index]));
+            coroutine = StartCoroutine(Typer(lines[index]));
         }
 
         private void TypeLine()
@@ -264,7 +264,7 @@ namespace Features.Dialogue
             skip = false;
             i = 0;
             lineTextView.text = string.Empty;
-            coroutine = StartCoroutine(Typer(lyrics[index]));
+            coroutine = StartCoroutine(Typer(lines[index]));
         }
 
         /// <summary>

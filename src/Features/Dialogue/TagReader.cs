@@ -67,7 +67,7 @@ namespace Features.Dialogue
                 case "load":
                     // A non-numeric argument loads scene 0.
                     Loading.LoadingController.Instance.LoadScene(
-                        (Loading.SceneInfo)(int.TryParse(contentList[1], out var a) ? a : 0)
+                        (Loading.SceneInfo)(int.TryParse(contentList[1], out var scene) ? scene : 0)
                         );
                     break;
                 default:

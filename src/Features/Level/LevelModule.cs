@@ -50,27 +50,27 @@ namespace Features.Level
         protected override async Awaitable Load()
         {
             //Setup data
-            var handle2 = Addressables.LoadAssetAsync<TextAsset>(dataPath);
-            var data = await handle2.Task;
+            var dataHandle = Addressables.LoadAssetAsync<TextAsset>(dataPath);
+            var data = await dataHandle.Task;
             Data = JsonUtility.FromJson<GameData>(data.text);
             // Player is built here because Reset may not have run yet when loading finishes.
             Player = new PlayerModel(GetCurrentLevel().PlayerHp);
 
 
-            handle2.Release();
+            dataHandle.Release();
         
             sprHandle = Addressables.LoadAssetAsync<SpriteAtlas>(atlasPath);
             atlas = await sprHandle.Task;
         
-            Sprite[] sprousArr = new Sprite[atlas.spriteCount];
+            Sprite[] atlasSprites = new Sprite[atlas.spriteCount];
         
-            atlas.GetSprites(sprousArr);
+            atlas.GetSprites(atlasSprites);
 
-            for (int i = 0; i < sprousArr.Length; i++)
+            for (int i = 0; i < atlasSprites.Length; i++)
             {
                 // Atlas sprite names are keyed by the text before the first '(', so the item name
                 // can be looked up directly; two sprites with the same prefix make Add throw.
-                sprites.Add(sprousArr[i].name.Split('(')[0], sprousArr[i]);
+                sprites.Add(atlasSprites[i].name.Split('(')[0], atlasSprites[i]);
             }
 
             allCards = new List<CardData>(GetCurrentLevel().Deck);

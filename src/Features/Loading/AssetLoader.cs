@@ -52,10 +52,10 @@ namespace Features.Loading
             }
 
             var handle = Addressables.LoadAssetAsync<T>(assetKey);
-            var go = await handle.Task;
+            var asset = await handle.Task;
             handles.Enqueue(handle);
             last.Push(assetKey);
-            return go;
+            return asset;
         }
 
         /// <summary>

@@ -6,8 +6,8 @@ namespace Features.Localization
 {
   public class CsvLoader
   {
-    private readonly char row_separator = '\n';
-    private readonly char line_separator = ';';
+    private readonly char rowSeparator = '\n';
+    private readonly char columnSeparator = ';';
 
     private readonly Dictionary<string, string> localizedPair = new();
 
@@ -18,12 +18,12 @@ namespace Features.Localization
     public void Load(string content, Language key)
     {
       var keyIndex = (int)key + 1;
-      List<string> rawArray = content.Split(row_separator).ToList();
-      foreach (var item in rawArray)
+      List<string> rows = content.Split(rowSeparator).ToList();
+      foreach (var item in rows)
       {
-        var splittedLine = item.Split(line_separator);
-        if (splittedLine.Length <= keyIndex) continue;
-        localizedPair[splittedLine[0]] = splittedLine[keyIndex];
+        var cells = item.Split(columnSeparator);
+        if (cells.Length <= keyIndex) continue;
+        localizedPair[cells[0]] = cells[keyIndex];
       }
     }
 
@@ -35,8 +35,8 @@ namespace Features.Localization
     {
       List<string> text = new();
       
-      asset.text.Split(row_separator).ToList()
-        .ForEach(line => text.Add(line.Split(line_separator).ElementAtOrDefault((int)key) ?? string.Empty));
+      asset.text.Split(rowSeparator).ToList()
+        .ForEach(line => text.Add(line.Split(columnSeparator).ElementAtOrDefault((int)key) ?? string.Empty));
 
       return text;
     }

@@ -13,8 +13,8 @@ namespace Features.UI
         public WindowController WindowController { get; private set; }
         public LoadingController LoadingController { get; private set; }
         public bool Busy => WindowController.Busy;
-        private const string curPath = "Assets/Features/UI/cur2.png";
-        private AsyncOperationHandle<Texture2D> curHandle;
+        private const string cursorPath = "Assets/Features/UI/cur2.png";
+        private AsyncOperationHandle<Texture2D> cursorHandle;
         public Texture2D SelectCursor { get; private set; }
 
         protected override void CreateModule()
@@ -28,8 +28,8 @@ namespace Features.UI
         /// </summary>
         protected override async Awaitable Load()
         {
-            curHandle = Addressables.LoadAssetAsync<Texture2D>(curPath);
-            var result = await curHandle.Task;
+            cursorHandle = Addressables.LoadAssetAsync<Texture2D>(cursorPath);
+            var result = await cursorHandle.Task;
             SelectCursor = result;
 
             // This loop never ends if LoadingController.Instance is never set.
@@ -47,7 +47,7 @@ namespace Features.UI
             base.Dispose();
             WindowController.Dispose();
             // Held until now, so SelectCursor stays loaded while the module lives.
-            curHandle.Release();
+            cursorHandle.Release();
         }
     }
 }

@@ -18,17 +18,17 @@ namespace Features.UI
         protected override void UpdateView()
         {
             base.UpdateView();
-            module.Player.OnLose += OnWin;
+            module.Player.OnLose += OnLose;
 
             if (module.Player.Hp <= 0)
-                OnWin();
+                OnLose();
         }
 
         /// <summary>
         /// Opens the window only after delayTime, which lets the losing moment show before the
         /// window appears.
         /// </summary>
-        private async void OnWin()
+        private async void OnLose()
         {
             await Awaitable.WaitForSecondsAsync(delayTime);
 
@@ -37,7 +37,7 @@ namespace Features.UI
 
         private void OnDisable()
         {
-            module.Player.OnLose -= OnWin;
+            module.Player.OnLose -= OnLose;
         }
     } 
 }

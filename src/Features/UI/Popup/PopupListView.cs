@@ -58,10 +58,10 @@ namespace Features.UI.Popup
         public void SetIndexByPage(PageView page)
         {
             // A page not in the list gives IndexOf -1, which the clamp turns into 0.
-            var new_index = Math.Clamp(pages.IndexOf(page), 0, pages.Count-1);
-            if (new_index != index)
+            var newIndex = Math.Clamp(pages.IndexOf(page), 0, pages.Count-1);
+            if (newIndex != index)
             {
-                index = new_index;
+                index = newIndex;
                 if (opened)
                 {
                     last?.Close();
@@ -76,10 +76,10 @@ namespace Features.UI.Popup
         public void SetIndex(int i)
         {
             if (!opened || busy) return;
-            var new_index = Math.Clamp(index + i,  0, pages.Count-1);
-            if (new_index != index)
+            var newIndex = Math.Clamp(index + i,  0, pages.Count-1);
+            if (newIndex != index)
             {
-                index = new_index;
+                index = newIndex;
                 last?.Close();
                 ShowNext();
             }
