@@ -369,7 +369,7 @@ namespace Features.Animation
             /// </summary>
             public static Harmonic Lerp(Harmonic a, Harmonic b, float t)
             {
-                var result = new Harmonic(
+                return new Harmonic(
                     Mathf.Lerp(a.amplitude, b.amplitude, t),
                     Mathf.Lerp(a.frequency, b.frequency, t),
                     Mathf.LerpAngle(a.phase, b.phase, t)
@@ -382,7 +382,6 @@ namespace Features.Animation
                     currentAmplitude = Mathf.Lerp(a.currentAmplitude, b.currentAmplitude, t),
                     randomPhaseOffset = Mathf.Lerp(a.randomPhaseOffset, b.randomPhaseOffset, t)
                 };
-                return result;
             }
         }
 

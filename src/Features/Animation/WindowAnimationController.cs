@@ -74,8 +74,8 @@ namespace Features.Animation
         }
 
         /// <summary>
-        /// A call with no arguments is ambiguous with the overload above, so callers must pass an
-        /// argument.
+        /// A call with no arguments binds to the overload above, which neither waits nor hides the
+        /// object.
         /// </summary>
         public virtual void EndAnimation(System.Action callback = null)
         {

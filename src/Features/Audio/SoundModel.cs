@@ -62,7 +62,7 @@ namespace Features.Audio {
 
             SceneManager.sceneLoaded += OnLoad;
 
-            // Build index 0 plays menu music and any other index training music; the sceneLoaded
+            // Build index 0 plays menu music and any other index game music; the sceneLoaded
             // handler does the same on later loads.
             PlayMusic((SceneManager.GetActiveScene().buildIndex == 0) ? Sounds.Menu: Sounds.Game);
         }

@@ -113,8 +113,8 @@ namespace Features.Dialogue
 
         private void OnTextSpeedChange()
         {
-            waitForSeconds = new WaitForSecondsRealtime(textSpeed / 1);
-            waitForSecondsSign = new WaitForSecondsRealtime(signSpeed / 1);
+            waitForSeconds = new WaitForSecondsRealtime(textSpeed);
+            waitForSecondsSign = new WaitForSecondsRealtime(signSpeed);
         }
 
         private IEnumerator DelayedAction(float delay, System.Action callback)

@@ -63,7 +63,7 @@ namespace Features.Modules
             string name = typeof(T).Name;
 
             // Returns null when the module is absent or still initializing.
-            return modules.ContainsKey(name) ? (T)modules[typeof(T).Name] : default;
+            return modules.ContainsKey(name) ? (T)modules[name] : default;
         }
         public void Dispose()
         {

@@ -29,8 +29,7 @@ namespace Features.UI
         protected override async Awaitable Load()
         {
             cursorHandle = Addressables.LoadAssetAsync<Texture2D>(cursorPath);
-            var result = await cursorHandle.Task;
-            SelectCursor = result;
+            SelectCursor = await cursorHandle.Task;
 
             // This loop never ends if LoadingController.Instance is never set.
             while (LoadingController.Instance == null)

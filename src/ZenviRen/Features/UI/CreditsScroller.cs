@@ -57,8 +57,7 @@ namespace ZenviRen.Features.UI
             {
                 // Speed is divided by content height to get normalised units. With speed 30,
                 // SpeedParameter 1, height 1500 and a 1/60 s frame, the step is about 0.00033.
-                var scroll = scrollRect.verticalNormalizedPosition - scrollSpeed * SpeedParameter * Time.unscaledDeltaTime / GetContentHeight();
-                scrollRect.verticalNormalizedPosition = scroll;
+                scrollRect.verticalNormalizedPosition -= scrollSpeed * SpeedParameter * Time.unscaledDeltaTime / GetContentHeight();
                 yield return null;
                 // The menu is loaded once the position reaches endPosition or below.
                 if (scrollRect.verticalNormalizedPosition <= endPosition)
@@ -70,8 +69,7 @@ namespace ZenviRen.Features.UI
 
         private void ScrollContent()
         {
-            var scroll = scrollRect.verticalNormalizedPosition + scrollSpeed * Time.unscaledDeltaTime / GetContentHeight();;
-            scrollRect.verticalNormalizedPosition = scroll;
+            scrollRect.verticalNormalizedPosition += scrollSpeed * Time.unscaledDeltaTime / GetContentHeight();
 
             if (scrollRect.verticalNormalizedPosition >= endPosition)
             {

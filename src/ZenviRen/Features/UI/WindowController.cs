@@ -56,7 +56,7 @@ namespace ZenviRen.Features.UI {
         }
         public async Awaitable CloseTo(string window) {
             if (busy) {
-                Debug.Log((busy ? $"ignored {(order.Count > 0 ? order.Peek() : "window")} CLOSE" : $"{window} already opened"));
+                Debug.Log($"ignored {(order.Count > 0 ? order.Peek() : "window")} CLOSE");
                 return;
             }
             busy = true;
