@@ -35,7 +35,7 @@ namespace Game.Tests
         private static Vector3 Euler() => Find("Main Camera").transform.localRotation.eulerAngles;
 
         [Fact]
-        public void Job23ShakenCardReturnsToItsSavedStateAndWindowsFadeIn()
+        public void ShakenCardReturnsToItsSavedStateAndWindowsFadeIn()
         {
             // Past the intro and the tutorial, as after a first run.
             PlayerPrefs.SetString("intro", "");
@@ -58,7 +58,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job25CursorRingIsRedrawnEachFrameAndPlayPresetChangesIt()
+        public void CursorRingIsRedrawnEachFrameAndPlayPresetChangesIt()
         {
             Run("wait 1");
             var ring = Get<LineRenderer>("Cursor");
@@ -74,7 +74,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job26PointerTiltsCameraUpAndRightUpToMaxAngle()
+        public void PointerTiltsCameraUpAndRightUpToMaxAngle()
         {
             Run("wait 1", "key Point 1920 1080", "wait 3");
             Assert.Equal(345f, Euler().x, 1);
@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job27HoverPlaySetsTheSelectCursorAndLeavingRestoresTheSystemOne()
+        public void HoverPlaySetsTheSelectCursorAndLeavingRestoresTheSystemOne()
         {
             Run("wait 2", "hover Play");
             Assert.NotNull(Cursor.Current);

@@ -19,7 +19,7 @@ namespace Game.Tests
         private static float Db(string name) => Mixer.GetFloat(name, out var value) ? value : float.NaN;
 
         [Fact]
-        public void Job4_CreditsSwitchesToGameMusicAndMenuComesBackAfterIt()
+        public void CreditsSwitchesToGameMusicAndMenuComesBackAfterIt()
         {
             Run("wait 2", "click Credits", "wait 3");
             Assert.Equal(Sounds.Game, Model.CurrentMusic);
@@ -34,7 +34,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job5_ClicksPlayOneShotsExplosionAfterItsDelayAndSceneLoadStopsFadedSounds()
+        public void ClicksPlayOneShotsExplosionAfterItsDelayAndSceneLoadStopsFadedSounds()
         {
             PlayerPrefs.SetString("_tutor", "");
             var sfx = Get<AudioSource>("Audio/Sfx");
@@ -63,7 +63,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job6_SlidersSetVolumesThatAreSavedOnQuitAndLoadedAtTheNextStart()
+        public void SlidersSetVolumesThatAreSavedOnQuitAndLoadedAtTheNextStart()
         {
             Run("wait 2", "click Settings", "wait 1", "slide Master 0.25", "slide Music 0.8", "slide Sfx 0.1");
             Assert.Equal((0.25f, 0.8f, 0.1f), (Model.MasterVolume, Model.BgmVolume, Model.SfxVolume));

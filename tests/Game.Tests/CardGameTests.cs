@@ -38,7 +38,7 @@ namespace Game.Tests
             Card(n).Init(new CardData(symbol, alt, result));
 
         [Fact]
-        public void Job10_EnteringGameLoadsDataAndDealsCopiesFromTheDeck()
+        public void EnteringGameLoadsDataAndDealsCopiesFromTheDeck()
         {
             EnterGame();
 
@@ -57,7 +57,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job11_MatchingCardsMergeAndOthersShake()
+        public void MatchingCardsMergeAndOthersShake()
         {
             EnterGame();
             Deal(1, "sun", "", "star");
@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job12_AnsweringTheBubble()
+        public void AnsweringTheBubble()
         {
             EnterGame();
             Assert.Equal(new[] { "sun", "fire" }, Bubble());
@@ -111,7 +111,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job13_HeartsFollowHpAndLosingOpensGameover()
+        public void HeartsFollowHpAndLosingOpensGameover()
         {
             EnterGame();
             int Hearts() => Find("GameOverlay/Hp").GetComponentsInChildren<Image>().Length;
@@ -137,7 +137,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job14_ResetRedealsAndSpendsAReset()
+        public void ResetRedealsAndSpendsAReset()
         {
             EnterGame();
             var first = Hand();
@@ -160,7 +160,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job15_AnsweringEveryMessageWins()
+        public void AnsweringEveryMessageWins()
         {
             EnterGame();
             foreach (var symbol in Level.GetCurrentLevel().Messages.SelectMany(m => m.Symbols))
@@ -182,7 +182,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job16_BallAnimatorFollowsTheBallState()
+        public void BallAnimatorFollowsTheBallState()
         {
             EnterGame();
             var animator = Get<Animator>("GameOverlay/Ball");
@@ -194,7 +194,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job20_Level2AndLevel1PickTheLevelPlayed()
+        public void Level2AndLevel1PickTheLevelPlayed()
         {
             EnterGame();
             foreach (var (button, id) in new[] { ("Level2", 1), ("Level1", 0) })

@@ -31,7 +31,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job17_FirstEntryPlaysTheTutorialToTheGameOverlayAndLaterEntriesSkipIt()
+        public void FirstEntryPlaysTheTutorialToTheGameOverlayAndLaterEntriesSkipIt()
         {
             EnterGame();
             Assert.True(Shown("GameTutor") && !Shown("GameOverlay"));
@@ -70,7 +70,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job18_GalleryKeyTogglesThePagesAndScrollPagesThem()
+        public void GalleryKeyTogglesThePagesAndScrollPagesThem()
         {
             PlayerPrefs.SetString("intro", "");
             Run("wait 1", "click Gallery", "wait 1", "click Close", "wait 1", "click Gallery", "wait 1");
@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job19_IntroImageIsHiddenBeforeTheIntroAndFadesInAfterIt()
+        public void IntroImageIsHiddenBeforeTheIntroAndFadesInAfterIt()
         {
             // The Gallery opens as soon as the Menu is up, before the intro dialogue starts.
             while (!Core.Has<UiModule>() || Core.Get<UiModule>().Busy) Engine.Step();

@@ -32,7 +32,7 @@ namespace Game.Tests
         private static int Count<T>() where T : Component => Engine.Roots.Count(r => r.GetComponent<T>() != null);
 
         [Fact]
-        public void Job2_WindowsStackPopAndReplaceAndIgnoreClicksWhileAnimating()
+        public void WindowsStackPopAndReplaceAndIgnoreClicksWhileAnimating()
         {
             Run("wait 2", "click Settings", "click Gallery", "wait 1");
             Assert.True(Shown("Menu") && Shown("Settings"));
@@ -54,7 +54,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job3_PlayLoadsGameWithLevelModuleAndOverlayAndASecondLoadResetsTheLevel()
+        public void PlayLoadsGameWithLevelModuleAndOverlayAndASecondLoadResetsTheLevel()
         {
             PlayerPrefs.SetString("_tutor", "");
             Run("wait 2");
@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job21_ExitQuitsDisposesModulesAndWritesPrefs()
+        public void ExitQuitsDisposesModulesAndWritesPrefs()
         {
             Run("wait 2", "click Settings", "wait 1", "slide Master 0.25", "click Exit");
             Assert.True(Engine.QuitRequested);
@@ -96,7 +96,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job22_CreditsScrollThenLoadTheMenuAgainWithOneOfEachBootstrapObject()
+        public void CreditsScrollThenLoadTheMenuAgainWithOneOfEachBootstrapObject()
         {
             Run("wait 2", "click Credits", "wait 2");
             var scroll = Get<ScrollRect>("Credits").verticalNormalizedPosition;
@@ -114,7 +114,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job24_LoadingScreenFadesInThenOutAndHides()
+        public void LoadingScreenFadesInThenOutAndHides()
         {
             Run("wait 2", "click Play");
             var screen = Find("Loading/Screen");
