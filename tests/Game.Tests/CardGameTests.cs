@@ -22,9 +22,6 @@ namespace Game.Tests
         private static List<string> Deck() => Level.GetCurrentLevel().Deck.Select(Key).OrderBy(k => k).ToList();
         private static List<string> OneShots() => Get<AudioSource>("Audio/Sfx").OneShots.Select(c => c.name).ToList();
 
-        private static string[] Bubble() =>
-            Find("GameOverlay/Box/Symbols").GetComponentsInChildren<SymbolView>().Select(s => s.Id).ToArray();
-
         /// <summary>Enters Game past the intro and the tutorial (their keys set as after a first run).</summary>
         private static void EnterGame()
         {
@@ -84,7 +81,7 @@ namespace Game.Tests
         public void AnsweringTheBubble()
         {
             EnterGame();
-            Assert.Equal(new[] { "sun", "fire" }, Bubble());
+            Assert.Equal(new[] { "sun", "fire" }, Bubble("GameOverlay"));
             Run("click Reset", "wait 2");
             Deal(1, "moon");
 
@@ -98,14 +95,14 @@ namespace Game.Tests
             Run("drag Card1 Box");
             Assert.Equal(BallState.Good, Player.BallState);
             Run("wait 1");
-            Assert.Equal(new[] { "fire" }, Bubble());
+            Assert.Equal(new[] { "fire" }, Bubble("GameOverlay"));
             Assert.NotSame(played, Card(1).Data);
             Assert.Contains("Take", OneShots());
 
             Assert.Equal(1, Player.Resets);
             Deal(2, "fire");
             Run("drag Card2 Box", "wait 3");
-            Assert.Equal(new[] { "star" }, Bubble());
+            Assert.Equal(new[] { "star" }, Bubble("GameOverlay"));
             Assert.Equal(2, Player.Resets);
             Assert.Equal(2, Player.Hp);
         }
@@ -204,7 +201,7 @@ namespace Game.Tests
                 Run("wait 2", "click Retry", "wait 8");
 
                 Assert.Equal(id, Level.LevelId);
-                Assert.Equal(Level.Data.Levels[id].Messages[0].Symbols, Bubble());
+                Assert.Equal(Level.Data.Levels[id].Messages[0].Symbols, Bubble("GameOverlay"));
                 Assert.All(Hand(), k => Assert.Contains(k, Deck()));
                 Assert.Equal(Level.Data.Levels[id].PlayerHp, Player.Hp);
             }
@@ -261,12 +258,12 @@ namespace Game.Tests
             Deal(1, "moon", "", "sun");
             Run("drag Card1 Box", "wait 1");
             Assert.Equal(2, Player.Hp);
-            Assert.Equal(new[] { "sun", "fire" }, Bubble());
+            Assert.Equal(new[] { "sun", "fire" }, Bubble("GameOverlay"));
 
             Deal(2, "water", "sun");
             Run("drag Card2 Box", "wait 1");
             Assert.Equal(2, Player.Hp);
-            Assert.Equal(new[] { "fire" }, Bubble());
+            Assert.Equal(new[] { "fire" }, Bubble("GameOverlay"));
         }
 
         [Fact]

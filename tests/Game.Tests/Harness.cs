@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Cards;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -28,6 +30,10 @@ namespace Game.Tests
         protected static GameObject Find(string name) => Commands.Find(name);
 
         protected static T Get<T>(string name) => Find(name).GetComponent<T>();
+
+        /// <summary>The symbols in the speech bubble of that window, in order.</summary>
+        protected static string[] Bubble(string window) =>
+            Find(window + "/Box/Symbols").GetComponentsInChildren<SymbolView>().Select(s => s.Id).ToArray();
 
         /// <summary>Quits as the host does and starts again with the same prefs, as a second run with the same HOME.</summary>
         protected void Restart()

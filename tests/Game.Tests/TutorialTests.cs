@@ -20,9 +20,6 @@ namespace Game.Tests
         private static bool[] Unlocked() => Enumerable.Range(1, 3).Select(n => Card(n).CanInteract).ToArray();
         private static bool Shown(string name) => Find(name) != null;
 
-        private static string[] Bubble(string window) =>
-            Find(window + "/Box/Symbols").GetComponentsInChildren<SymbolView>().Select(s => s.Id).ToArray();
-
         /// <summary>Enters Game past the intro dialogue; the tutorial keys stay as the test left them.</summary>
         private static void EnterGame()
         {
